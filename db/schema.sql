@@ -52,6 +52,11 @@ SELECT setval('sys_siteconfig_id_seq', 1);
 INSERT INTO sys_Role (ID, RoleName) VALUES (1, '管理员'), (2, '会员');
 SELECT setval('sys_role_id_seq', 2);
 INSERT INTO edu_College (Name, Status, CreateDate, UpdateDate) VALUES ('示范大学', 1, now(), now());
+-- The defaults every new college gets (CollegeSchoolEdit.AddGrade, AddRegInfo, AddRegQues).
+INSERT INTO edu_CollegeGrade (CollegeID, Grade) VALUES (1, '2020级'), (1, '2019级'), (1, '2018级'), (1, '2017级'), (1, '2016级');
+INSERT INTO edu_CollegeRegisterInfo (CollegeID, Name, StudentCode, Phone, QQ, WeiXin, Email, CardID, Area, HighSchool, Captain, Status)
+  VALUES (1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1);
+INSERT INTO edu_CollegeRegisterQuestion (CollegeID, Question) VALUES (1, '个人简介'), (1, '志愿服务经历'), (1, '活动策划或团队合作经历'), (1, '骨干工作构想');
 INSERT INTO mem_User (LoginName, Password, RealName, Phone, Status, LoginDate, CreateDate)
   VALUES ('admin', '7FEF6171469E80D32C0559F88B377245', '管理员', '', 1, now(), now());
 INSERT INTO sys_UserRole (UserID, RoleID) VALUES (1, 1);

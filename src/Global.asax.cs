@@ -71,6 +71,7 @@ namespace RegistrationSystem
             RouteTable.Routes.Add(ShopServiceRoute("address", typeof(REST.Shop.ShopAddress), "v1.0"));
             RouteTable.Routes.Add(ShopServiceRoute("order", typeof(REST.Shop.Order), "v1.0"));
             RouteTable.Routes.Add(ShopServiceRoute("myorder", typeof(REST.Shop.MyOrder), "v1.0"));
+            RouteTable.Routes.Add(ShopServiceRoute("sendphone", typeof(REST.Shop.SendPhone), "v1.0"));
         }
 
         private ServiceRoute MobileServiceRoute(string routePrefix, Type serviceType, string version)

@@ -54,7 +54,7 @@ namespace RegistrationSystem.REST
                 string appid = System.Configuration.ConfigurationSettings.AppSettings["XCXAPPID"];
                 string appScret = System.Configuration.ConfigurationSettings.AppSettings["XCXAppSecret"];
 
-                string url = "https://api.weixin.qq.com/sns/jscode2session?appid=" + appid + "&secret=" + appScret + "&js_code=" + request.code + "&grant_type=authorization_code";
+                string url = System.Configuration.ConfigurationSettings.AppSettings["WeiXinApi"] + "sns/jscode2session?appid=" + appid + "&secret=" + appScret + "&js_code=" + request.code + "&grant_type=authorization_code";
                 HttpWebResponse response = CreatePostHttpResponse("GET", url, null, null, Encoding.GetEncoding("utf-8"));
                 if (response != null)
                 {

@@ -494,7 +494,7 @@ namespace RegistrationSystem.REST
         {
             string appid= System.Configuration.ConfigurationSettings.AppSettings["XCXAPPIDTwo"];
             string appsecret = System.Configuration.ConfigurationSettings.AppSettings["XCXAppSecretTwo"];
-            string url2 = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" + appid + "&secret=" + appsecret+"";
+            string url2 = System.Configuration.ConfigurationSettings.AppSettings["WeiXinApi"] + "cgi-bin/token?grant_type=client_credential&appid=" + appid + "&secret=" + appsecret+"";
             HttpWebResponse response = CreatePostHttpResponse("GET", url2, null, null, Encoding.GetEncoding("utf-8"), false);
             if (response != null)
             {
@@ -518,7 +518,7 @@ namespace RegistrationSystem.REST
                 //  auto_color 否                   自动配置线条颜色，如果颜色依然是黑色，则说明不建议配置主色调，默认 false
                 //  line_color 否                   auto_color 为 false 时生效，使用 rgb 设置颜色 例如 {"r":0,"g":0,"b":0} 十进制表示
                 //  is_hyaline 否                   是否需要透明底色，为 true 时，生成透明底色的小程序码
-                string url = "https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token=" + access_token;
+                string url = System.Configuration.ConfigurationSettings.AppSettings["WeiXinApi"] + "wxa/getwxacodeunlimit?access_token=" + access_token;
                 Dictionary<string, object> values = new Dictionary<string, object>();
                 values.Add("scene", usercode);
                 values.Add("width", 150);

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using Commons;
 using Commons.BLL;
 using Commons.Model;
-using Commons.Enum;
 using Web.Framework;
 
 namespace RegistrationSystem.Admin.Edit

@@ -13,7 +13,6 @@ namespace RegistrationSystem.REST.Shop
     using System.ServiceModel.Activation;
     using System.ServiceModel.Web;
     using Web.Framework.Html;
-    using Web.Framework.Utils;
 
     [ApplicationErrorHandler]
     [ServiceContract]

@@ -6,7 +6,6 @@ namespace RegistrationSystem.REST.Shop
     using System.ServiceModel;
     using System.ServiceModel.Activation;
     using System.ServiceModel.Web;
-    using Web.Framework.Utils;
 
     [ApplicationErrorHandler]
     [ServiceContract]

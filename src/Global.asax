@@ -1,0 +1,1 @@
+<%@ Application Inherits="RegistrationSystem.Global" Language="C#" %>
