@@ -66,14 +66,26 @@ namespace Web.Framework
         /// <summary>弹出提示后转到 url</summary>
         public void ShowMessageBoxCloseWindow(Page page, string title, string message, string url, int width, int height, int type)
         {
-            ScriptManager.RegisterStartupScript(page, page.GetType(), "MessageBox",
-                "alert('" + HttpUtility.JavaScriptStringEncode(message) + "');location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';", true);
+            StartupScript(page, "alert('" + HttpUtility.JavaScriptStringEncode(message) + "');location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';");
         }
 
         /// <summary>弹出提示，页面不变</summary>
         public void ShowMessageBoxNORefresh(Page page, string title, string message, int width, int height, int type)
         {
-            ScriptManager.RegisterStartupScript(page, page.GetType(), "MessageBox", "alert('" + HttpUtility.JavaScriptStringEncode(message) + "');", true);
+            StartupScript(page, "alert('" + HttpUtility.JavaScriptStringEncode(message) + "');");
+        }
+
+        /// <summary>A page with a ScriptManager (UpdatePanel) needs it for partial post-backs.</summary>
+        private static void StartupScript(Page page, string script)
+        {
+            if (ScriptManager.GetCurrent(page) != null)
+            {
+                ScriptManager.RegisterStartupScript(page, page.GetType(), "MessageBox", script, true);
+            }
+            else
+            {
+                page.ClientScript.RegisterStartupScript(page.GetType(), "MessageBox", script, true);
+            }
         }
 
         private static StatusMessage FindStatus(Control parent)

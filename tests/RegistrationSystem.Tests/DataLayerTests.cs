@@ -170,7 +170,7 @@ namespace RegistrationSystem.Tests
             questions.Add(new CollegeRegisterQuestionDto { CollegeID = 4, Question = "q" });
             questions.Add(new CollegeRegisterQuestionDto { CollegeID = 5, Question = "r" });
             questions.DeleteByCollegeId(4);
-            Assert.Equal("r", questions.GetList(null, "", "ID ASC").Single().Question);
+            Assert.Equal("r", questions.GetList(null, "CollegeID IN ('4', '5')", "ID ASC").Single().Question);
 
             var info = new CollegeRegisterInfoBLL();
             info.Add(new CollegeRegisterInfoDto { CollegeID = 5, Phone = 1 });
