@@ -112,6 +112,9 @@ namespace RegistrationSystem.Tests
             Assert.Contains(logo, page.Html);
             Assert.Equal(png, browser.Get(logo).Body);
             Assert.Contains("该学校存在!", browser.PostBack(page, "btnSubmit", Fields("txtName", "示范大学")).Text);
+            AssertSubmitted(browser.PostBack(page, "btnSubmit", Fields("txtName", "新大学", "txtWeiXin", "新号", "rdStatus", "0")), list);
+            Assert.Equal("新号", new CollegeBLL().GetModel(college.ID).WeiXin);
+            Assert.Equal(college.Logo, new CollegeBLL().GetModel(college.ID).Logo);
 
             Assert.Contains("删除成功!", browser.PostBack(page, "btnLogo").Text);
             Assert.Equal("", new CollegeBLL().GetModel(college.ID).Logo);
