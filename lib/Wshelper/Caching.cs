@@ -5,11 +5,11 @@ namespace Wshelper.Caching
     /// </summary>
     public abstract class CacheFactory
     {
-        public static CacheFactory Current { get; private set; }
+        private static CacheFactory _current;
 
         public static void SetCurrent(CacheFactory factory)
         {
-            Current = factory;
+            _current = factory;
         }
     }
 

@@ -96,13 +96,11 @@ namespace Commons.SQLServerDAL
         /// </summary>
         protected PagingDataSet<T> GetPage(string from, string where, IDictionary<string, object> parameters, PageQuery query)
         {
-            int pageSize = query.PageSize > 0 ? query.PageSize : 10;
-            int pageIndex = query.PageIndex > 0 ? query.PageIndex : 1;
             string sql = " FROM " + from + " WHERE " + where;
             var page = new PagingDataSet<T>();
             page.TotalRecords = Convert.ToInt32(DbHelper.ExecuteScalar("SELECT COUNT(*)" + sql, Parameters(parameters)));
             page.Records = Query("SELECT t.*" + sql + " ORDER BY " + OrderBy(query.FieldOrder)
-                + " LIMIT " + pageSize + " OFFSET " + (pageIndex - 1) * pageSize, parameters);
+                + " LIMIT " + query.PageSize + " OFFSET " + (query.PageIndex - 1) * query.PageSize, parameters);
             return page;
         }
 
