@@ -16,8 +16,9 @@ namespace Commons.SQLServerDAL
     /// </summary>
     public class TableDAL<T> where T : class, new()
     {
+        private static readonly PropertyInfo[] Properties = typeof(T).GetProperties();
         private static readonly PropertyInfo Key = typeof(T).GetProperty("ID");
-        private static readonly PropertyInfo[] Columns = typeof(T).GetProperties().Where(p => p != Key).ToArray();
+        private static readonly PropertyInfo[] Columns = Properties.Where(p => p != Key).ToArray();
 
         protected readonly string Table;
 
@@ -74,7 +75,7 @@ namespace Commons.SQLServerDAL
             foreach (DataRow row in DbHelper.ExecuteDataset(sql, Parameters(parameters)).Tables[0].Rows)
             {
                 var model = new T();
-                foreach (PropertyInfo p in typeof(T).GetProperties())
+                foreach (PropertyInfo p in Properties)
                 {
                     if (row.Table.Columns.Contains(p.Name) && row[p.Name] != DBNull.Value)
                     {
@@ -117,7 +118,7 @@ namespace Commons.SQLServerDAL
         /// <summary>本 DTO 的属性名（不分大小写），不是则为 null</summary>
         protected static string ColumnName(string name)
         {
-            return typeof(T).GetProperties().Select(p => p.Name).FirstOrDefault(n => n.Equals(name, StringComparison.OrdinalIgnoreCase));
+            return Properties.Select(p => p.Name).FirstOrDefault(n => n.Equals(name, StringComparison.OrdinalIgnoreCase));
         }
 
         private static string OrderBy(string fieldOrder)
