@@ -8,21 +8,14 @@ namespace RegistrationSystem.Tests
 {
     public class SignInTests : SiteTest
     {
-        private static WebPage TrySignIn(string user, string password)
-        {
-            var browser = new Browser();
-            WebPage login = browser.Get("/Admin/Login.aspx");
-            return browser.PostBack(login, "btnLogin", new Dictionary<string, string> { { "txtUserName", user }, { "txtPassWord", password } });
-        }
-
         [Fact]
         public void SignInRefusesAWrongPasswordAndALockedAccount()
         {
             Assert.Contains("/Admin/Login.aspx", new Browser().Get("/Admin/Content/CollegeSchoolList.aspx").Url.AbsolutePath);
-            Assert.Contains("用户名或密码错误", TrySignIn("admin", "wrong").Text);
-            Assert.Contains("用户名或密码错误", TrySignIn("nobody", "admin888").Text);
+            Assert.Contains("用户名或密码错误", TrySignIn(new Browser(), "admin", "wrong").Text);
+            Assert.Contains("用户名或密码错误", TrySignIn(new Browser(), "nobody", "admin888").Text);
             Sql("UPDATE mem_User SET IsLocked = 1 WHERE LoginName = 'admin'");
-            Assert.Contains("您的帐号已经被系统禁用", TrySignIn("admin", "admin888").Text);
+            Assert.Contains("您的帐号已经被系统禁用", TrySignIn(new Browser(), "admin", "admin888").Text);
         }
 
         /// <summary>AdminEdit and ProductEdit both add and edit an account.</summary>

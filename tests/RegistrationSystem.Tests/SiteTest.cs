@@ -33,12 +33,17 @@ namespace RegistrationSystem.Tests
             return DbHelper.ExecuteScalar(sql);
         }
 
+        /// <summary>Posts the sign-in form; returns the page the site answers with.</summary>
+        protected static WebPage TrySignIn(Browser browser, string user, string password)
+        {
+            WebPage login = browser.Get("/Admin/Login.aspx");
+            return browser.PostBack(login, "btnLogin", new Dictionary<string, string> { { "txtUserName", user }, { "txtPassWord", password } });
+        }
+
         protected static Browser SignIn(string user = "admin", string password = "admin888")
         {
             var browser = new Browser();
-            WebPage login = browser.Get("/Admin/Login.aspx");
-            WebPage page = browser.PostBack(login, "btnLogin", new Dictionary<string, string> { { "txtUserName", user }, { "txtPassWord", password } });
-            Assert.Contains("/Admin/Content/CollegeSchoolList.aspx", page.Url.AbsolutePath);
+            Assert.Contains("/Admin/Content/CollegeSchoolList.aspx", TrySignIn(browser, user, password).Url.AbsolutePath);
             return browser;
         }
     }

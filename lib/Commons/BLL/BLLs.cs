@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using Commons.Model;
 using Commons.Query;
@@ -19,7 +17,7 @@ namespace Commons.BLL
 
         public UserDto GetModelByLoginName(string loginName)
         {
-            return Query("SELECT * FROM mem_User WHERE LoginName = @LoginName", new Dictionary<string, object> { { "LoginName", loginName } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "LoginName", loginName } });
         }
     }
 
@@ -56,13 +54,13 @@ namespace Commons.BLL
         /// <summary>已绑定的会员 ID，没有为 0</summary>
         public int GetUidByOpenIDAndServer(string openId, string server)
         {
-            var model = Query("SELECT * FROM mem_Oauth WHERE OpenID = @OpenID AND Server = @Server", new Dictionary<string, object> { { "OpenID", openId }, { "Server", server } }).FirstOrDefault();
+            var model = FirstBy(new Dictionary<string, object> { { "OpenID", openId }, { "Server", server } });
             return model == null ? 0 : model.UserID;
         }
 
         public OauthDto GetModelByUserID(int userId, string server)
         {
-            return Query("SELECT * FROM mem_Oauth WHERE UserID = @UserID AND Server = @Server", new Dictionary<string, object> { { "UserID", userId }, { "Server", server } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "UserID", userId }, { "Server", server } });
         }
     }
 
@@ -147,7 +145,7 @@ namespace Commons.BLL
 
         public CollegeRegisterInfoDto GetModelByCollegeId(int collegeId)
         {
-            return Query("SELECT * FROM edu_CollegeRegisterInfo WHERE CollegeID = @CollegeID ORDER BY ID LIMIT 1", new Dictionary<string, object> { { "CollegeID", collegeId } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "CollegeID", collegeId } });
         }
     }
 
@@ -157,7 +155,7 @@ namespace Commons.BLL
 
         public void DeleteByCollegeId(int collegeId)
         {
-            Execute("DELETE FROM edu_CollegeRegisterQuestion WHERE CollegeID = @CollegeID", new Dictionary<string, object> { { "CollegeID", collegeId } });
+            DeleteBy(new Dictionary<string, object> { { "CollegeID", collegeId } });
         }
     }
 
@@ -204,7 +202,7 @@ namespace Commons.BLL
 
         public void DeleteByVolId(int volunteerId)
         {
-            Execute("DELETE FROM mem_VolunteerQuestion WHERE VolunteerID = @VolunteerID", new Dictionary<string, object> { { "VolunteerID", volunteerId } });
+            DeleteBy(new Dictionary<string, object> { { "VolunteerID", volunteerId } });
         }
     }
 
@@ -245,7 +243,7 @@ namespace Commons.BLL
         /// <summary>按订单号取订单</summary>
         public OrderDto GetModel(string orderId)
         {
-            return Query("SELECT * FROM shop_Order WHERE OrderID = @OrderID", new Dictionary<string, object> { { "OrderID", orderId } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "OrderID", orderId } });
         }
     }
 
@@ -260,7 +258,7 @@ namespace Commons.BLL
 
         public ExchangeCodeDto GetInfoByExchangeCode_Att(string exchangeCode)
         {
-            return Query("SELECT * FROM shop_ExchangeCode WHERE ExchangeCode = @ExchangeCode", new Dictionary<string, object> { { "ExchangeCode", exchangeCode } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "ExchangeCode", exchangeCode } });
         }
     }
 }

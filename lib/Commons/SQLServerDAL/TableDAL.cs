@@ -47,7 +47,7 @@ namespace Commons.SQLServerDAL
 
         public T GetModel(int id)
         {
-            return Query("SELECT * FROM " + Table + " WHERE ID = @ID", new Dictionary<string, object> { { "ID", id } }).FirstOrDefault();
+            return FirstBy(new Dictionary<string, object> { { "ID", id } });
         }
 
         /// <summary>新增一行，返回新 ID</summary>
@@ -66,7 +66,19 @@ namespace Commons.SQLServerDAL
 
         public bool Delete(int id)
         {
-            return Execute("DELETE FROM " + Table + " WHERE ID = @ID", new Dictionary<string, object> { { "ID", id } }) > 0;
+            return DeleteBy(new Dictionary<string, object> { { "ID", id } }) > 0;
+        }
+
+        /// <summary>各列等于给定值的第一行（按 ID），没有为 null</summary>
+        protected T FirstBy(IDictionary<string, object> values)
+        {
+            return Query("SELECT * FROM " + Table + " WHERE " + Equal(values) + " ORDER BY ID LIMIT 1", values).FirstOrDefault();
+        }
+
+        /// <summary>删除各列等于给定值的行，返回删除的行数</summary>
+        protected int DeleteBy(IDictionary<string, object> values)
+        {
+            return Execute("DELETE FROM " + Table + " WHERE " + Equal(values), values);
         }
 
         protected List<T> Query(string sql, IDictionary<string, object> parameters)
@@ -119,6 +131,11 @@ namespace Commons.SQLServerDAL
         protected static string ColumnName(string name)
         {
             return Properties.Select(p => p.Name).FirstOrDefault(n => n.Equals(name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static string Equal(IDictionary<string, object> values)
+        {
+            return string.Join(" AND ", values.Keys.Select(k => k + " = @" + k));
         }
 
         private static string OrderBy(string fieldOrder)
