@@ -59,6 +59,7 @@ namespace RegistrationSystem.REST
                 if (response != null)
                 {
                     string responseJson = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                    response.Close();
                     WXXCXItem item = JsonConvert.DeserializeObject<WXXCXItem>(responseJson);
                     if (!string.IsNullOrWhiteSpace(item.errcode))
                     {

@@ -468,7 +468,7 @@ namespace RegistrationSystem.REST
                     {
                         CreateCodePicture(udto.ID.ToString(), path);
                     }
-                    resdata.data.results = "http://signup.example" + url + "wxcode" + udto.ID.ToString() + ".PNG";
+                    resdata.data.results = System.Configuration.ConfigurationSettings.AppSettings["sitewww"] + url.TrimStart('/') + "wxcode" + udto.ID.ToString() + ".PNG";
                 }
                 else
                 {
@@ -500,6 +500,7 @@ namespace RegistrationSystem.REST
             {
                 StreamReader reader = new StreamReader(response.GetResponseStream());
                 string result = reader.ReadToEnd();
+                response.Close();
 
                 #region 获取Token
                 WXAccessTokenItem wxdto = JsonConvert.DeserializeObject<WXAccessTokenItem>(result);
@@ -529,10 +530,12 @@ namespace RegistrationSystem.REST
                     if (response2.StatusCode != System.Net.HttpStatusCode.OK)
                     {
                         string msg = new StreamReader(response2.GetResponseStream()).ReadToEnd();
+                        response2.Close();
                         LoggerFactory.CreateLog().Debug($"wxcodepicture:result={msg}");
                         return;
                     }
                     byte[] bdata = StreamToBytes(response2.GetResponseStream());
+                    response2.Close();
                     File.WriteAllBytes(path, bdata);
                     #endregion
                 }

@@ -38,6 +38,16 @@ namespace RegistrationSystem.Tests
             Assert.StartsWith("错误码：40029", (string)empty["message"]);
         }
 
+        /// <summary>Each sign-in calls the WeChat API; more of them than Web.config's connection limit all answer.</summary>
+        [Fact]
+        public void SignInsBeyondTheConnectionLimitAllAnswer()
+        {
+            for (int i = 0; i < 120; i++)
+            {
+                Member("many" + i);
+            }
+        }
+
         [Fact]
         public void LoginInfoUpdatesTheProfile()
         {
@@ -152,8 +162,9 @@ namespace RegistrationSystem.Tests
             string path = Path.Combine(DatabaseTest.RepoRoot, "src", "Upload", "img", "MyCode", "wxcode" + id + ".PNG");
             File.Delete(path);
             JObject code = Post("/reg/v1.0/volunteermothed/mycode", "{\"userid\":" + id + "}");
-            Assert.Equal("http://signup.example/Upload/img/MyCode/wxcode" + id + ".PNG", (string)code["data"]["results"]);
+            Assert.Equal(Site + "/Upload/img/MyCode/wxcode" + id + ".PNG", (string)code["data"]["results"]);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(path).Take(4));
+            Assert.Equal(File.ReadAllBytes(path), new HttpClient().GetByteArrayAsync((string)code["data"]["results"]).Result);
 
             Sql("UPDATE mem_User SET DivideMoney = 12.5 WHERE ID = " + id);
             JObject divide = Post("/reg/v1.0/volunteermothed/dividelist", "{\"userid\":" + id + "}");

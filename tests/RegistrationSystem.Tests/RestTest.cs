@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -9,7 +10,8 @@ namespace RegistrationSystem.Tests
     /// <summary>Posts to the REST services through nginx, as the mini-program does.</summary>
     public abstract class RestTest : SiteTest
     {
-        private static readonly HttpClient Client = new HttpClient();
+        /// <summary>A short timeout, so that a service that hangs fails the test.</summary>
+        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         protected static JObject Post(string path, string json = "", HttpStatusCode status = HttpStatusCode.OK)
         {
