@@ -26,6 +26,14 @@ namespace RegistrationSystem.Tests
             Assert.Contains("alert('提交成功！');location.href='" + list + "'", page.Html);
         }
 
+        /// <summary>The list page shows the row with a link to its edit page.</summary>
+        internal static void AssertListed(Browser browser, string list, string text, string editUrl)
+        {
+            WebPage page = browser.Get(list);
+            Assert.Contains("<td>" + text + "</td>", page.Html);
+            Assert.Contains("href=\"" + editUrl + "\"", page.Html);
+        }
+
         /// <summary>Adds a row of the school's through the form, then opens it by id and renames it.</summary>
         private static void AddAndEdit(string edit, string list, Func<string, int> idOf, Func<int, string> nameOf)
         {
@@ -38,7 +46,7 @@ namespace RegistrationSystem.Tests
 
             page = browser.Get(edit + "?id=" + id);
             Assert.Contains("value=\"新名\"", page.Html);
-            Assert.Contains("aspNetDisabled", page.Html);
+            Assert.Contains("disabled=\"disabled\"", page.Html);
             AssertSubmitted(browser.PostBack(page, "btnSubmit", Fields("txtName", "改名")), list);
             Assert.Equal("改名", nameOf(id));
         }
@@ -133,6 +141,11 @@ namespace RegistrationSystem.Tests
             }
             Assert.Contains("rt_List$ctl07$txtQues", page.Html);
             Assert.Contains("alert('问题不能超过8个');", browser.PostBack(page, "btnAddQuestion").Html);
+            WebPage fewer = browser.PostBack(page, null, eventTarget: "rt_List$ctl07$btnDelete");
+            Assert.DoesNotContain("rt_List$ctl07$txtQues", fewer.Html);
+            WebPage again = browser.PostBack(fewer, "btnAddQuestion");
+            Assert.DoesNotContain("问题不能超过8个", again.Html);
+            Assert.Contains("rt_List$ctl07$txtQues", again.Html);
 
             var fields = Fields("rdPhone", "0", "rdName", "1", "rdStatus", "1",
                 "rt_List$ctl00$txtQues", "个人简介", "rt_List$ctl01$txtQues", "志愿服务经历",
@@ -158,6 +171,7 @@ namespace RegistrationSystem.Tests
             school["txtName"] = "二中";
             AssertSubmitted(browser.PostBack(page, "btnSubmit", school), "/Admin/Content/HighSchoolList.aspx");
             Assert.Equal("二中", new HighSchoolBLL().GetModel(id).SchoolName);
+            AssertListed(browser, "/Admin/Content/HighSchoolList.aspx", "二中", "/Admin/Edit/HighSchoolEdit.aspx?id=" + id);
         }
 
         [Fact]
@@ -178,6 +192,7 @@ namespace RegistrationSystem.Tests
             AssertSubmitted(browser.PostBack(page, "btnSubmit", Fields("txtTitle", "新指南", "ddlCollege", "1")), "/Admin/Shop/MaterialList.aspx");
             Assert.Equal(material.PathUrl, new MaterialBLL().GetModel(material.ID).PathUrl);
             Assert.Equal("新指南", new MaterialBLL().GetModel(material.ID).Title);
+            AssertListed(browser, "/Admin/Shop/MaterialList.aspx", "新指南", "/Admin/Shop/Edit/MaterialEdit.aspx?id=" + material.ID);
         }
     }
 }

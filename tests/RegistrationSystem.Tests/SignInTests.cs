@@ -16,6 +16,7 @@ namespace RegistrationSystem.Tests
             Assert.Contains("用户名或密码错误", TrySignIn(new Browser(), "nobody", "admin888").Text);
             Sql("UPDATE mem_User SET IsLocked = 1 WHERE LoginName = 'admin'");
             Assert.Contains("您的帐号已经被系统禁用", TrySignIn(new Browser(), "admin", "admin888").Text);
+            Sql("UPDATE mem_User SET IsLocked = 0 WHERE LoginName = 'admin'");
         }
 
         /// <summary>AdminEdit and ProductEdit both add and edit an account.</summary>
@@ -50,6 +51,9 @@ namespace RegistrationSystem.Tests
             WebPage volunteers = yi.Get("/Admin/Content/VolunteerReviewList.aspx");
             Assert.Contains("乙的人", volunteers.Text);
             Assert.DoesNotContain("甲的人", volunteers.Text);
+            EditPageTests.AssertListed(yi, "/Admin/Content/AdminList.aspx", "乙管理员", "/Admin/Edit/AdminEdit.aspx?id=" + user.ID);
+            Assert.DoesNotContain("<td>admin</td>", yi.Get("/Admin/Content/AdminList.aspx").Html);
+            Assert.Contains("disabled=\"disabled\"", yi.Get("/Admin/Edit/CollegeAreaEdit.aspx").Html);
 
             page = admin.Get(edit + "?id=" + user.ID);
             Assert.Contains("value=\"乙管理员\"", page.Html);

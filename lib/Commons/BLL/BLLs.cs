@@ -10,6 +10,12 @@ namespace Commons.BLL
     {
         public UserBLL() : base("mem_User") { }
 
+        /// <summary>管理员列表：CollegeID 大于 0 时只查该校的帐号</summary>
+        public PagingDataSet<UserDto> GetPageView(CollegeBaseQuery query)
+        {
+            return GetPage(query, query.CollegeID);
+        }
+
         public UserDto GetUserByID(int id)
         {
             return GetModel(id);
@@ -162,6 +168,11 @@ namespace Commons.BLL
     public class HighSchoolBLL : TableDAL<HighSchoolDto>
     {
         public HighSchoolBLL() : base("edu_HighSchool") { }
+
+        public PagingDataSet<HighSchoolDto> GetPageView(PageQuery query)
+        {
+            return GetPage(query, 0);
+        }
     }
 
     public class VolunteerBLL : TableDAL<VolunteerDto>
@@ -219,6 +230,12 @@ namespace Commons.BLL
     public class MaterialBLL : TableDAL<MaterialDto>
     {
         public MaterialBLL() : base("shop_Material") { }
+
+        /// <summary>资料列表：CollegeID 大于 0 时只查该校的资料</summary>
+        public PagingDataSet<MaterialDto> GetPageView(CollegeBaseQuery query)
+        {
+            return GetPage(query, query.CollegeID);
+        }
     }
 
     public class MaterialUserDownBLL : TableDAL<MaterialUserDownDto>

@@ -117,6 +117,17 @@ namespace Commons.SQLServerDAL
             return page;
         }
 
+        /// <summary>按 ID 倒序分页；collegeId 大于 0 时只查 CollegeID 为它的行</summary>
+        protected PagingDataSet<T> GetPage(PageQuery query, int collegeId)
+        {
+            var parameters = new Dictionary<string, object>();
+            if (collegeId > 0)
+            {
+                parameters["CollegeID"] = collegeId;
+            }
+            return GetPage(Table + " t", collegeId > 0 ? "t.CollegeID = @CollegeID" : "1=1", parameters, query);
+        }
+
         /// <summary>value 非空时加一个 column LIKE '%value%' 条件</summary>
         protected static void Like(StringBuilder where, IDictionary<string, object> parameters, string column, string name, string value)
         {

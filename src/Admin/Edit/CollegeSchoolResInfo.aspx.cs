@@ -154,6 +154,7 @@ namespace RegistrationSystem.Admin.Edit
             {
                 var id = Convert.ToInt32(e.CommandArgument);
                 queslist.Remove(queslist[id]);
+                quesnum = queslist.Count;
                 rt_List.DataSource = queslist;
                 rt_List.DataBind();
             }
