@@ -29,6 +29,12 @@ namespace Web.Framework
             get { return CurrentUser == null ? null : CurrentUser.CollegeName; }
         }
 
+        /// <summary>当前管理员能否管理该校的数据：不限学校，或正是所属学校</summary>
+        public bool CanEditCollege(int collegeId)
+        {
+            return CurrentUserCollegeId <= 0 || collegeId == CurrentUserCollegeId;
+        }
+
         private UserDto CurrentUser
         {
             get

@@ -98,6 +98,27 @@ namespace RegistrationSystem.Tests
             Assert.Equal("概率", new CollegeMajorBLL().GetModel(major.ID).MajorName);
         }
 
+        /// <summary>An admin tied to a college neither opens nor saves another college's campus, faculty, grade or major.</summary>
+        [Fact]
+        public void CollegeBoundAdminKeepsOffAnotherCollegesRows()
+        {
+            var rows = new[]
+            {
+                Tuple.Create("CollegeAreaEdit", new CollegeAreaBLL().Add(new CollegeAreaDto { CollegeID = 1, CollegeAreaName = "甲名" }), "edu_CollegeArea"),
+                Tuple.Create("CollegeFacultyEdit", new CollegeFacultyBLL().Add(new CollegeFacultyDto { CollegeID = 1, CollegeFacultyName = "甲名" }), "edu_CollegeFaculty"),
+                Tuple.Create("CollegeGradeEdit", new CollegeGradeBLL().Add(new CollegeGradeDto { CollegeID = 1, Grade = "甲名" }), "edu_CollegeGrade"),
+                Tuple.Create("CollegeMajorEdit", new CollegeMajorBLL().Add(new CollegeMajorDto { CollegeID = 1, MajorName = "甲名" }), "edu_CollegeMajor")
+            };
+            Browser yi = CollegeAdmin(new CollegeBLL().Add(new CollegeDto { Name = "乙大学", Status = 1 }), "乙大学");
+            foreach (var row in rows)
+            {
+                WebPage page = yi.Get("/Admin/Edit/" + row.Item1 + ".aspx?id=" + row.Item2);
+                Assert.DoesNotContain("甲名", page.Html);
+                Assert.Contains("提交失败!", yi.PostBack(page, "btnSubmit", Fields("txtName", "改名")).Text);
+                Assert.Equal(0L, Sql("SELECT COUNT(*) FROM " + row.Item3 + " t WHERE t::text LIKE '%改名%'"));
+            }
+        }
+
         [Fact]
         public void SchoolEditRefusesADuplicateAndUploadsThenDeletesALogo()
         {
@@ -135,10 +156,12 @@ namespace RegistrationSystem.Tests
             Browser browser = SignIn();
             WebPage page = browser.Get("/Admin/Edit/CollegeSchoolResInfo.aspx?id=1");
             Assert.Contains("value=\"骨干工作构想\"", page.Html);
+            // A box's typed text stays when a box is added.
             for (int i = 0; i < 4; i++)
             {
-                page = browser.PostBack(page, "btnAddQuestion");
+                page = browser.PostBack(page, "btnAddQuestion", Fields("rt_List$ctl00$txtQues", "改过的简介"));
             }
+            Assert.Contains("value=\"改过的简介\"", page.Html);
             Assert.Contains("rt_List$ctl07$txtQues", page.Html);
             Assert.Contains("alert('问题不能超过8个');", browser.PostBack(page, "btnAddQuestion").Html);
             WebPage fewer = browser.PostBack(page, null, eventTarget: "rt_List$ctl07$btnDelete");
@@ -147,6 +170,10 @@ namespace RegistrationSystem.Tests
             Assert.DoesNotContain("问题不能超过8个", again.Html);
             Assert.Contains("rt_List$ctl07$txtQues", again.Html);
 
+            // Another school's page opened meanwhile does not take this save.
+            int other = new CollegeBLL().Add(new CollegeDto { Name = "乙大学" });
+            new CollegeRegisterQuestionBLL().Add(new CollegeRegisterQuestionDto { CollegeID = other, Question = "乙的问题" });
+            SignIn().Get("/Admin/Edit/CollegeSchoolResInfo.aspx?id=" + other);
             var fields = Fields("rdPhone", "0", "rdName", "1", "rdStatus", "1",
                 "rt_List$ctl00$txtQues", "个人简介", "rt_List$ctl01$txtQues", "志愿服务经历",
                 "rt_List$ctl02$txtQues", "", "rt_List$ctl03$txtQues", "", "rt_List$ctl04$txtQues", "新问题");
@@ -154,6 +181,7 @@ namespace RegistrationSystem.Tests
             Assert.Equal(new[] { "个人简介", "志愿服务经历", "新问题" },
                 new CollegeRegisterQuestionBLL().GetList(null, "CollegeID='1'", "ID ASC").Select(q => q.Question));
             Assert.Equal(0, new CollegeRegisterInfoBLL().GetModelByCollegeId(1).Phone);
+            Assert.Equal("乙的问题", new CollegeRegisterQuestionBLL().GetList(null, "CollegeID='" + other + "'", "ID ASC").Single().Question);
         }
 
         [Fact]
@@ -193,6 +221,18 @@ namespace RegistrationSystem.Tests
             Assert.Equal(material.PathUrl, new MaterialBLL().GetModel(material.ID).PathUrl);
             Assert.Equal("新指南", new MaterialBLL().GetModel(material.ID).Title);
             AssertListed(browser, "/Admin/Shop/MaterialList.aspx", "新指南", "/Admin/Shop/Edit/MaterialEdit.aspx?id=" + material.ID);
+
+            // A page the server would run is not kept.
+            files = new Dictionary<string, Tuple<string, byte[]>> { { "fileMaterial", Tuple.Create("run.aspx", Encoding.UTF8.GetBytes("<%= 1 + 1 %>")) } };
+            page = browser.Get("/Admin/Shop/Edit/MaterialEdit.aspx");
+            AssertSubmitted(browser.PostBack(page, "btnSubmit", Fields("txtTitle", "脚本", "ddlCollege", "1"), files: files), "/Admin/Shop/MaterialList.aspx");
+            Assert.Equal("", new MaterialBLL().GetList(null, "Title='脚本'", "")[0].PathUrl);
+
+            // A material of a school no longer active opens and keeps its school.
+            Sql("UPDATE edu_College SET Status = 0 WHERE ID = 1");
+            page = browser.Get("/Admin/Shop/Edit/MaterialEdit.aspx?id=" + material.ID);
+            AssertSubmitted(browser.PostBack(page, "btnSubmit", Fields("txtTitle", "旧校的指南", "ddlCollege", "1")), "/Admin/Shop/MaterialList.aspx");
+            Assert.Equal(1, new MaterialBLL().GetModel(material.ID).CollegeID);
         }
     }
 }

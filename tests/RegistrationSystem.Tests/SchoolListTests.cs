@@ -96,6 +96,8 @@ namespace RegistrationSystem.Tests
             Browser browser = SignIn();
             byte[] wrong = Workbook(new XSSFWorkbook(), new[] { "学校", "校区", "院系", "专业" }, new[] { "坏大学", "", "院", "专业" });
             Assert.Contains("导入失败，请选择正确的有数据的文件再导入", Import(browser, "wrong.xlsx", wrong).Text);
+            byte[] shortHeader = Workbook(new XSSFWorkbook(), new[] { "学校名称", "校区", "院系" }, new[] { "坏大学", "", "院" });
+            Assert.Contains("导入失败，请选择正确的有数据的文件再导入", Import(browser, "short.xlsx", shortHeader).Text);
             Assert.Contains("请选择Excel文件", Import(browser, "schools.txt", Encoding.UTF8.GetBytes("学校名称")).Text);
             Assert.Empty(new CollegeBLL().GetList(null, "Name='坏大学'", ""));
         }

@@ -40,6 +40,13 @@ namespace RegistrationSystem.Tests
             return browser.PostBack(login, "btnLogin", new Dictionary<string, string> { { "txtUserName", user }, { "txtPassWord", password } });
         }
 
+        /// <summary>Signs in a new admin "yi" (password admin888) tied to the given college.</summary>
+        protected static Browser CollegeAdmin(int college, string collegeName)
+        {
+            Sql("INSERT INTO mem_User (LoginName, Password, CollegeId, CollegeName) SELECT 'yi', Password, " + college + ", '" + collegeName + "' FROM mem_User WHERE ID = 1");
+            return SignIn("yi");
+        }
+
         protected static Browser SignIn(string user = "admin", string password = "admin888")
         {
             var browser = new Browser();

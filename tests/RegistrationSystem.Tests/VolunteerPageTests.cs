@@ -71,6 +71,32 @@ namespace RegistrationSystem.Tests
             Assert.Null(volunteers.GetModel(c));
         }
 
+        /// <summary>Admins of two colleges use the pages at once: each sees and exports its own college's questions and answers.</summary>
+        [Fact]
+        public void AnswersAndExportFollowEachAdminsCollege()
+        {
+            int college = new CollegeBLL().Add(new CollegeDto { Name = "乙大学", Status = 1 });
+            int question = new CollegeRegisterQuestionBLL().Add(new CollegeRegisterQuestionDto { CollegeID = college, Question = "乙的问题" });
+            int a = Volunteer("甲的人", 1);
+            Answer(a, "甲答");
+            new VolunteerQuestionBLL().Add(new VolunteerQuestionDto { VolunteerID = a, QuestionID = question, Answer = "乙答" });
+            int b = new VolunteerBLL().Add(new VolunteerDto { Name = "乙的人", School = "乙大学", Year = "2026", Status = 1 });
+            new VolunteerQuestionBLL().Add(new VolunteerQuestionDto { VolunteerID = b, QuestionID = question, Answer = "乙的人答" });
+            Browser admin = SignIn(), yi = CollegeAdmin(college, "乙大学");
+            foreach (string list in new[] { "/Admin/Content/VolunteerReviewList.aspx", "/Admin/Content/VolunteerResultList.aspx" })
+            {
+                WebPage page = admin.Get(list);
+                yi.Get(list);
+                WebPage again = admin.PostBack(page, "btnSearch");
+                Assert.Contains("甲答", again.Text);
+                Assert.DoesNotContain("乙答", again.Text);
+            }
+
+            ISheet sheet = Sheet(yi.PostBack(yi.Get("/Admin/Content/VolunteerResultList.aspx"), "btnSubmit"));
+            Assert.Equal("乙的问题", sheet.GetRow(0).GetCell(19).StringCellValue);
+            Assert.Equal("乙的人答", sheet.GetRow(1).GetCell(19).StringCellValue);
+        }
+
         private static ISheet Sheet(WebPage export)
         {
             Assert.Equal("application/vnd.ms-excel", export.ContentType);

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using NPOI.SS.UserModel;
@@ -20,6 +22,15 @@ namespace Commons.Helpers
                 sb.Append((char)('0' + b % 10));
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// 上传文件允许的扩展名：图片、文档、表格、压缩包与音视频；上传目录在站点内，aspx 等服务器会执行的文件不能保存
+        /// </summary>
+        public static bool IsUploadExtension(string extension)
+        {
+            string[] allowed = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".pdf", ".doc", ".docx", ".xls", ".xlsx", ".csv", ".ppt", ".pptx", ".txt", ".zip", ".rar", ".7z", ".mp3", ".mp4" };
+            return allowed.Contains(extension, StringComparer.OrdinalIgnoreCase);
         }
     }
 

@@ -194,9 +194,10 @@ namespace RegistrationSystem.Admin.Content
 			finally
 			{
 				// If the .xlsx fallback in the catch also throws, that exception propagates after
-				// this block closes the second stream.
+				// this block closes the second stream and deletes the uploaded temp file.
 				file.Close();
 				file.Dispose();
+				File.Delete(Server.MapPath(path));
 			}
 
 
@@ -215,10 +216,11 @@ namespace RegistrationSystem.Admin.Content
 			IRow firstrow = sheet.GetRow(0);
 			// The first four header cells must read school name, campus, faculty and major, in
 			// that order.
-			if (firstrow.GetCell(0).ToString().Trim() != "学校名称"
-				|| firstrow.GetCell(1).ToString().Trim() != "校区"
-				|| firstrow.GetCell(2).ToString().Trim() != "院系"
-				|| firstrow.GetCell(3).ToString().Trim() != "专业")
+			if (firstrow == null
+				|| Convert.ToString(firstrow.GetCell(0)).Trim() != "学校名称"
+				|| Convert.ToString(firstrow.GetCell(1)).Trim() != "校区"
+				|| Convert.ToString(firstrow.GetCell(2)).Trim() != "院系"
+				|| Convert.ToString(firstrow.GetCell(3)).Trim() != "专业")
 			{
 				ShowMsg("导入失败，请选择正确的有数据的文件再导入", false);
 				return;

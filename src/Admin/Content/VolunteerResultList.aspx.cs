@@ -4,6 +4,7 @@ using Commons.Query;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Text;
 using System.Web.UI.WebControls;
 using Web.Framework;
@@ -18,11 +19,14 @@ namespace RegistrationSystem.Admin.Content
         private Commons.BLL.CollegeRegisterQuestionBLL _collegeRegisterQuestionBLL = new Commons.BLL.CollegeRegisterQuestionBLL();
         private Commons.BLL.VolunteerQuestionBLL _volunteerQuestionBLL = new Commons.BLL.VolunteerQuestionBLL();
         /// <summary>
-        /// Static, so the value is shared by every request and every user of this page; it holds
-        /// whichever college was last bound and is only set when a first (non-postback) load finds
-        /// the college.
+        /// Kept in view state, so each user's page keeps its own college across postbacks; it is
+        /// set when the first (non-postback) load finds the college, and is 0 when none matched.
         /// </summary>
-        public static int CollegeId;
+        public int CollegeId
+        {
+            get { return Convert.ToInt32(ViewState["CollegeId"]); }
+            set { ViewState["CollegeId"] = value; }
+        }
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -85,8 +89,8 @@ namespace RegistrationSystem.Admin.Content
             {
                 name = CurrentUserCollegeName;
             }
-            // Only the first college matching the name is used; if none matches, CollegeId keeps
-            // its earlier value and the header repeater is not bound.
+            // Only the first college matching the name is used; if none matches, CollegeId stays 0
+            // and the header repeater is not bound.
             List<CollegeDto> list = _collegeBLL.GetList(null, string.Format("Name='{0}'", SqlText(name)), "");
             if (list != null && list.Count > 0)
             {
@@ -180,9 +184,9 @@ namespace RegistrationSystem.Admin.Content
 
             DataTable dt = DbHelper.ExecuteDataset(sbRawSql.ToString()).Tables[0];
 
-            // The questions always come from the configured college, even for a user limited to
-            // another college; [0] throws if no college has that name.
-            CollegeDto modelCollege = _collegeBLL.GetList(null, string.Format("Name='{0}'", SqlText(MyContext.Current.Config.CollegeName)), "")[0];
+            // The questions come from the same college as the rows; with no college of that name
+            // there are no questions and each applicant's answers are all exported.
+            CollegeDto modelCollege = _collegeBLL.GetList(null, string.Format("Name='{0}'", SqlText(school)), "").FirstOrDefault() ?? new CollegeDto();
             List<CollegeRegisterQuestionDto> qlist = _collegeRegisterQuestionBLL.GetList(null, string.Format("CollegeID='{0}'", modelCollege.ID), "ID ASC");
             int index = 1;
             // Eight answer columns are always added, whatever the number of questions, so the
@@ -322,7 +326,7 @@ namespace RegistrationSystem.Admin.Content
 
             DataTable dt = DbHelper.ExecuteDataset(sbRawSql.ToString()).Tables[0];
 
-            CollegeDto modelCollege = _collegeBLL.GetList(null, string.Format("Name='{0}'", SqlText(MyContext.Current.Config.CollegeName)), "")[0];
+            CollegeDto modelCollege = _collegeBLL.GetList(null, string.Format("Name='{0}'", SqlText(school)), "").FirstOrDefault() ?? new CollegeDto();
             List<CollegeRegisterQuestionDto> qlist = _collegeRegisterQuestionBLL.GetList(null, string.Format("CollegeID='{0}'", modelCollege.ID), "ID ASC");
             int index = 1;
             for (index = 1; index <= 8; index++)

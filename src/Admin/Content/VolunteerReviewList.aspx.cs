@@ -18,10 +18,14 @@ namespace RegistrationSystem.Admin.Content
         private Commons.BLL.CollegeRegisterQuestionBLL _collegeRegisterQuestionBLL = new Commons.BLL.CollegeRegisterQuestionBLL();
         private Commons.BLL.VolunteerQuestionBLL _volunteerQuestionBLL = new Commons.BLL.VolunteerQuestionBLL();
         /// <summary>
-        /// Static, so shared across all requests and users; it holds the college from the last
-        /// first-time load that found one.
+        /// Kept in view state, so each user's page keeps the college its first load found (0 for
+        /// none) across postbacks.
         /// </summary>
-        public static int CollegeId;
+        public int CollegeId
+        {
+            get { return Convert.ToInt32(ViewState["CollegeId"]); }
+            set { ViewState["CollegeId"] = value; }
+        }
 
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -132,6 +132,7 @@ namespace RegistrationSystem.Admin.Edit
 
                 }
                 item.CollegeId = Commons.TypeConverter.StrToInt(ddlSchool.SelectedValue);
+                item.CollegeName = null;
                 if (item.CollegeId != 0)
                 {
                     item.CollegeName = ddlSchool.SelectedItem.Text;

@@ -51,7 +51,7 @@ namespace RegistrationSystem.Admin.Edit
         {
             int id = Convert.ToInt32(hidID.Value);
             var model = _collegeAreaBLL.GetModel(id);
-            if (model != null)
+            if (model != null && this.CanEditCollege(model.CollegeID))
             {
                 this.txtName.Text = model.CollegeAreaName;
                 ddlSchool.SelectedValue = model.CollegeID.ToString();
@@ -98,9 +98,9 @@ namespace RegistrationSystem.Admin.Edit
 
         private int EditData(int id)
         {
-            int ret = 1;
+            int ret = 0;
             CollegeAreaDto item = _collegeAreaBLL.GetModel(id);
-            if (item != null)
+            if (item != null && this.CanEditCollege(item.CollegeID))
             {
                 item.CollegeAreaName = this.txtName.Text.Trim();
                 ret = _collegeAreaBLL.Update(item) ? 1 : 0;

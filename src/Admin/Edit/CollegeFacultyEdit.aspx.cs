@@ -51,7 +51,7 @@ namespace RegistrationSystem.Admin.Edit
         {
             int id = Convert.ToInt32(hidID.Value);
             var model = _collegeFacultyBLL.GetModel(id);
-            if (model != null)
+            if (model != null && this.CanEditCollege(model.CollegeID))
             {
                 this.txtName.Text = model.CollegeFacultyName;
                 ddlSchool.SelectedValue = model.CollegeID.ToString();
@@ -98,9 +98,9 @@ namespace RegistrationSystem.Admin.Edit
 
         private int EditData(int id)
         {
-            int ret = 1;
+            int ret = 0;
             CollegeFacultyDto item = _collegeFacultyBLL.GetModel(id);
-            if (item != null)
+            if (item != null && this.CanEditCollege(item.CollegeID))
             {
                 item.CollegeFacultyName = this.txtName.Text.Trim();
                 ret = _collegeFacultyBLL.Update(item)?1:0;

@@ -62,7 +62,7 @@ namespace RegistrationSystem.Admin.Edit
         {
             int id = Convert.ToInt32(hidID.Value);
             var model = _collegeMajorBLL.GetModel(id);
-            if (model != null)
+            if (model != null && this.CanEditCollege(model.CollegeID))
             {
                 this.txtName.Text = model.MajorName;
                 ddlSchool.SelectedValue = model.CollegeID.ToString();
@@ -112,9 +112,9 @@ namespace RegistrationSystem.Admin.Edit
 
         private int EditData(int id)
         {
-            int ret = 1;
+            int ret = 0;
             CollegeMajorDto item = _collegeMajorBLL.GetModel(id);
-            if (item != null)
+            if (item != null && this.CanEditCollege(item.CollegeID))
             {
                 item.CollegeFacultyID = Commons.TypeConverter.StrToInt(ddlFaculty.SelectedValue);
                 item.MajorName = this.txtName.Text.Trim();

@@ -85,8 +85,8 @@ namespace RegistrationSystem.Admin.Edit
                 }
                 this.txtWeiXinUrl.Text = model.WeiXinUrl;
                 this.rdStatus.SelectedValue = model.Status.ToString();
-                this.txtCreateDate.Text = model.CreateDate.ToString("yyyy-MM-dd hh:mm:ss");
-                this.txtUpdateDate.Text = model.UpdateDate.ToString("yyyy-MM-dd hh:mm:ss");
+                this.txtCreateDate.Text = model.CreateDate.ToString("yyyy-MM-dd HH:mm:ss");
+                this.txtUpdateDate.Text = model.UpdateDate.ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
         /// <summary>
@@ -168,7 +168,7 @@ namespace RegistrationSystem.Admin.Edit
         /// </summary>
         private int EditData(int id)
         {
-            int result=1;
+            int result=0;
             var model = _collegeBLL.GetModel(id);
             if (model != null)  /*修改*/
             {
@@ -197,7 +197,7 @@ namespace RegistrationSystem.Admin.Edit
                     model.EwmImg = uploadEwmImg;/* 覆盖旧图片 */
                 }
                 model.WeiXinUrl = this.txtWeiXinUrl.Text.Trim();
-                _collegeBLL.Update(model);
+                result = _collegeBLL.Update(model) ? 1 : 0;
             }
             return result;
         }

@@ -23,9 +23,12 @@ namespace RegistrationSystem.Admin.Edit
         /// 入团问题BLL
         /// </summary>
         CollegeRegisterQuestionBLL _collegeRegisterQuestionBLL = new CollegeRegisterQuestionBLL();
-        static List<CollegeRegisterQuestionDto> queslist = new List<CollegeRegisterQuestionDto>();
-        static int Id =0;
-        private static int quesnum = 1;
+        /// <summary>
+        /// 本页的问题框、学校与问题数；回发时由页面上的学校编号和问题框（含已输入的文字）重建
+        /// </summary>
+        List<CollegeRegisterQuestionDto> queslist = new List<CollegeRegisterQuestionDto>();
+        int Id =0;
+        private int quesnum = 1;
         /// <summary>
         /// 页面加载触发
         /// </summary>
@@ -43,6 +46,16 @@ namespace RegistrationSystem.Admin.Edit
                     Id = Convert.ToInt32(hidID.Value);
                     BindData();
                 } 
+            }
+            else
+            {
+                Id = TypeConverter.StrToInt(hidID.Value);
+                foreach (RepeaterItem item in rt_List.Items)
+                {
+                    TextBox txtQues = item.FindControl("txtQues") as TextBox;
+                    queslist.Add(new CollegeRegisterQuestionDto() { CollegeID = Id, ID = item.ItemIndex + 1, Question = txtQues.Text });
+                }
+                quesnum = queslist.Count;
             }
         }
         /// <summary>

@@ -112,7 +112,7 @@ namespace RegistrationSystem.Admin.Edit
         /// </summary>
         private int EditData(int id)
         {
-            int result=1;
+            int result=0;
             var model = _highSchoolBLL.GetModel(id);  /* 查询对象 */ 
             if (model != null)    /* 修改 */
             {
@@ -125,7 +125,7 @@ namespace RegistrationSystem.Admin.Edit
                 {
                     return -2;
                 }
-                _highSchoolBLL.Update(model);
+                result = _highSchoolBLL.Update(model) ? 1 : 0;
 
             }
 

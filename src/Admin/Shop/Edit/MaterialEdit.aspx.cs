@@ -53,6 +53,11 @@ namespace RegistrationSystem.Admin.Shop.Edit
                 {
                     litMaterialFile.Text = "<a target='_blank' href='" + Web.Framework.Html.WebUrls.Instance().ShowFile("Material", model.PathUrl) + "'>" + model.Title + "</a>";
                 }
+                if (ddlCollege.Items.FindByValue(model.CollegeID.ToString()) == null)
+                {
+                    CollegeDto college = _collegeBLL.GetModel(model.CollegeID);
+                    ddlCollege.Items.Add(new ListItem(college == null ? model.CollegeID.ToString() : college.Name, model.CollegeID.ToString()));
+                }
                 ddlCollege.SelectedValue = model.CollegeID.ToString();
                 txtRemarks.Text = model.Remarks;
             }
@@ -102,7 +107,7 @@ namespace RegistrationSystem.Admin.Shop.Edit
 
         private int EditData(int id)
         {
-            int ret = 1;
+            int ret = 0;
             MaterialDto item = _materialBLL.GetModel(id);
             if (item != null)
             {
@@ -114,7 +119,7 @@ namespace RegistrationSystem.Admin.Shop.Edit
                 {
                     item.PathUrl = fileName;
                 }
-                _materialBLL.Update(item);
+                ret = _materialBLL.Update(item) ? 1 : 0;
             }
             return ret;
         }
@@ -133,6 +138,10 @@ namespace RegistrationSystem.Admin.Shop.Edit
                     return "";
                 }
                 string fileExtension = System.IO.Path.GetExtension(hpfName);
+                if (!Commons.Helpers.Assistant.IsUploadExtension(fileExtension))
+                {
+                    return "";
+                }
                 hpfName = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString() + DateTime.Now.Hour.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Millisecond.ToString() + new Random().Next(1000).ToString() + fileExtension;
                 string savepath = Server.MapPath("~/Upload/file/" + path + "/") + hpfName;
                 hpf.SaveAs(savepath);

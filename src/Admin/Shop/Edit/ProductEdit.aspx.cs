@@ -131,6 +131,7 @@ namespace RegistrationSystem.Admin.Shop.Edit
                     item.Password = MyPrincipal.EncryptPassword(txtPassWord.Text);
                 }
                 item.CollegeId = Commons.TypeConverter.StrToInt(ddlSchool.SelectedValue);
+                item.CollegeName = null;
                 if (item.CollegeId != 0)
                 {
                     item.CollegeName = ddlSchool.SelectedItem.Text;
