@@ -126,6 +126,12 @@ namespace RegistrationSystem.REST
                     string filename = new
                     Regex("filename=\"(?<fn>.*)\"").Match(secondLine).Groups["fn"].Value; // 解析文件名
                     string extension = Path.GetExtension(filename);// 获取后缀
+                    if (!Commons.Helpers.Assistant.IsUploadExtension(extension))
+                    {
+                        responseResultData.status = "error";
+                        responseResultData.message = "不支持该文件类型!";
+                        return responseResultData;
+                    }
                     filename = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString()
                     + DateTime.Now.Hour.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Minute.ToString()
                     + DateTime.Now.Millisecond.ToString() + new Random().Next(1000).ToString()

@@ -149,6 +149,7 @@ namespace RegistrationSystem.REST
                     catch (Exception ex)
                     {
                         LoggerFactory.CreateLog().Debug(string.Format("第三方注册异常：user_id={0},---{1}", user.ID, ex.Message));
+                        throw;
                     }
                     finally
                     {

@@ -136,7 +136,7 @@ namespace RegistrationSystem.REST
                 model.CollegeFaculty = data.faculty;
                 model.CollegeGrade = data.grade;
                 model.CollegeMajor = data.major;
-                model.CreateDate = DateTime.Now;
+                model.CreateDate = volunteerid == 0 ? DateTime.Now : model.CreateDate;
                 model.Email = data.email;
                 model.HighSchool = data.highschool;
                 model.IsAdjustment = 1;
@@ -318,7 +318,7 @@ namespace RegistrationSystem.REST
 
                             UserDto udto = _userBLL.GetModel(vdto.UserID);
                             TeammateItem item = new TeammateItem();
-                            item.logo = udto.Logo;
+                            item.logo = udto?.Logo;
                             item.name = vdto.Name;
                             item.isCaptain = vdto.IsCaptain;
                             item.weixin = vdto.WeiXin;
@@ -396,7 +396,7 @@ namespace RegistrationSystem.REST
 
                                 UserDto udto = _userBLL.GetModel(vdto.UserID);
                                 TeamItem item = new TeamItem();
-                                item.logo = udto.Logo;
+                                item.logo = udto?.Logo;
                                 item.name = vdto.Name;
                                 item.weixin = vdto.WeiXin;
                                 item.phone = vdto.Phone;
@@ -527,7 +527,8 @@ namespace RegistrationSystem.REST
                 HttpWebResponse response2 = CreatePostHttpResponse("POST", url, values, null, Encoding.GetEncoding("utf-8"), false);
                 if (response2 != null)
                 {
-                    if (response2.StatusCode != System.Net.HttpStatusCode.OK)
+                    // WeChat answers an error as JSON with status 200; only a picture is saved.
+                    if (response2.StatusCode != System.Net.HttpStatusCode.OK || response2.ContentType.Contains("json"))
                     {
                         string msg = new StreamReader(response2.GetResponseStream()).ReadToEnd();
                         response2.Close();
@@ -581,7 +582,11 @@ namespace RegistrationSystem.REST
                 }
                 return request.GetResponse() as HttpWebResponse;
             }
-            catch { return null; }
+            catch (Exception ex)
+            {
+                LoggerFactory.CreateLog().Error("CreatePostHttpResponse", ex);
+                return null;
+            }
         }
         #endregion
 

@@ -87,6 +87,13 @@ namespace RegistrationSystem.Tests
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             string saved = Directory.GetFiles(folder, "*.csv").Except(before).Single();
             Assert.Equal("姓名,电话", File.ReadAllText(saved));
+
+            // A page the server would run is not kept.
+            before = Directory.GetFiles(folder, "*.aspx");
+            content = new ByteArrayContent(Encoding.UTF8.GetBytes(body.Replace("名单.csv", "名单.aspx")));
+            content.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=xyz");
+            Assert.Contains("\"status\":\"error\"", new HttpClient().PostAsync(Site + "/reg/v1.0/careerplansign/file", content).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(before, Directory.GetFiles(folder, "*.aspx"));
         }
 
         private static string Register(int user, int college, string name = "小明")
@@ -142,17 +149,20 @@ namespace RegistrationSystem.Tests
             int theirs = (int)Post("/reg/v1.0/volunteermothed/register", Register(mate, 1, "队友"))["data"]["volunteerid"];
             Sql("UPDATE mem_Volunteer SET Status = 1");
             Sql("UPDATE mem_Volunteer SET IsCaptain = 1 WHERE ID = " + theirs);
+            // A captain not yet bound to a member (user 0) is listed with the others.
+            new VolunteerBLL().Add(new VolunteerDto { Name = "未绑定", Status = 1, IsCaptain = 1, School = "示范大学", Year = "2026",
+                TargetProvince = "四川", TargetCity = "成都", TargetArea = "武侯", HighSchool = "一中" });
 
             JObject mates = Post("/reg/v1.0/volunteermothed/teammate", "{\"userid\":" + me + "}");
             var results = (JArray)mates["data"]["results"];
-            Assert.Equal(2, results.Count);
+            Assert.Equal(3, results.Count);
             Assert.Equal("队长", (string)results.Single(r => (string)r["name"] == "队友")["cardstr"]);
             Assert.Equal("http://img/1.png", (string)results[0]["logo"]);
 
             string team = ",\"province\":\"四川\",\"city\":\"成都\",\"area\":\"武侯\",\"highschool\":\"一中\"}";
             Assert.Equal("您没有查询权限", (string)Post("/reg/v1.0/volunteermothed/team", "{\"userid\":" + me + team)["message"]);
             JObject captains = Post("/reg/v1.0/volunteermothed/team", "{\"userid\":" + mate + team);
-            Assert.Equal("示范大学", (string)((JArray)captains["data"]["results"]).Single()["schoolname"]);
+            Assert.Equal(new[] { "示范大学", "示范大学" }, captains["data"]["results"].Select(r => (string)r["schoolname"]));
         }
 
         [Fact]

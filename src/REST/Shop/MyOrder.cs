@@ -39,6 +39,10 @@ namespace RegistrationSystem.REST.Shop
                 foreach (OrderDto q in list)
                 {
                     Commons.Model.ProductDto product = _productBLL.GetModel(q.ProductID);
+                    if (product == null)
+                    {
+                        continue;
+                    }
                     MyOrderListItem mli = new MyOrderListItem();
                     mli.orderid = q.OrderID;
                     mli.id = product.ID;
