@@ -310,8 +310,9 @@ namespace RegistrationSystem.REST
                 }
                 return request.GetResponse() as HttpWebResponse;
             }
-            catch
+            catch (Exception ex)
             {
+                LoggerFactory.CreateLog().Error("CreatePostHttpResponse", ex);
                 return null;
             }
         }
