@@ -55,28 +55,28 @@ namespace RegistrationSystem.REST
                     return responseResultData;
                 }
 
-                var beauty = new CareerPlanStudentDto();
-                beauty.Area = request.area;
-                beauty.CardID = request.cardId;
-                beauty.City = request.city;
-                beauty.Class = request.classname;
-                beauty.CreateDate = DateTime.Now;
-                beauty.EmergencyName = request.emergencyname;
-                beauty.EmergencyPhone = request.emergencyphone;
-                beauty.FZPerson = "";
-                beauty.Grade = request.grade;
-                beauty.Name = request.name;
-                beauty.Phone = request.phone;
-                beauty.Province = request.province;
-                beauty.QQ = request.qq;
-                beauty.Remarks = "";
-                beauty.School = request.school;
-                beauty.Sex = 0;
-                beauty.Status = 0;
-                beauty.UserID = request.userid;
-                beauty.WeiXin = request.weixin;
+                var model = new CareerPlanStudentDto();
+                model.Area = request.area;
+                model.CardID = request.cardId;
+                model.City = request.city;
+                model.Class = request.classname;
+                model.CreateDate = DateTime.Now;
+                model.EmergencyName = request.emergencyname;
+                model.EmergencyPhone = request.emergencyphone;
+                model.FZPerson = "";
+                model.Grade = request.grade;
+                model.Name = request.name;
+                model.Phone = request.phone;
+                model.Province = request.province;
+                model.QQ = request.qq;
+                model.Remarks = "";
+                model.School = request.school;
+                model.Sex = 0;
+                model.Status = 0;
+                model.UserID = request.userid;
+                model.WeiXin = request.weixin;
 
-                _careerPlanStudentBLL.Add(beauty);
+                _careerPlanStudentBLL.Add(model);
 
                 responseResultData.status = "ok";
                 responseResultData.message = "报名成功，请耐心等待审核结果";
@@ -174,7 +174,7 @@ namespace RegistrationSystem.REST
         /// <param name="stream"></param>
         /// <returns></returns>
         [WebInvoke(UriTemplate = "isreg", Method = "POST")]
-        public ResponseResultData<ResponseIntItem> Register(Stream stream)
+        public ResponseResultData<ResponseIntItem> IsRegistered(Stream stream)
         {
             ResponseResultData<ResponseIntItem> responseResultData = new ResponseResultData<ResponseIntItem>();
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;

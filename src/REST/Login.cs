@@ -40,7 +40,7 @@ namespace RegistrationSystem.REST
         public ResponseResultData<UserIdItem> Create(Stream stream)
         {
             LoggerFactory.CreateLog().Error("第三方登录错误：1");
-            ResponseResultData<UserIdItem> mmm = new ResponseResultData<UserIdItem>();
+            ResponseResultData<UserIdItem> result = new ResponseResultData<UserIdItem>();
 
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;
 
@@ -63,10 +63,10 @@ namespace RegistrationSystem.REST
                     WXXCXItem item = JsonConvert.DeserializeObject<WXXCXItem>(responseJson);
                     if (!string.IsNullOrWhiteSpace(item.errcode))
                     {
-                        mmm.status = "error";
-                        mmm.message = "错误码：" + item.errcode + ";" + item.errmsg;
+                        result.status = "error";
+                        result.message = "错误码：" + item.errcode + ";" + item.errmsg;
                         LoggerFactory.CreateLog().Error("第三方登录错误：" + item.errcode + "；" + item.errmsg);
-                        return mmm;
+                        return result;
                     }
                     request.uid = item.unionid;
                     request.session = item.session_key;
@@ -77,10 +77,10 @@ namespace RegistrationSystem.REST
 
                 if (string.IsNullOrWhiteSpace(request.openid))
                 {
-                    mmm.status = "error";
-                    mmm.message = "无效openid";
+                    result.status = "error";
+                    result.message = "无效openid";
                     LoggerFactory.CreateLog().Error("第三方登录错误：无效openid");
-                    return mmm;
+                    return result;
                 }
 
                 //检查是否已注册
@@ -92,16 +92,16 @@ namespace RegistrationSystem.REST
                     user = _userBLL.GetModel(uid);
                     if (user == null)
                     {
-                        mmm.status = "error";
-                        mmm.message = "无效uid";
-                        return mmm;
+                        result.status = "error";
+                        result.message = "无效uid";
+                        return result;
                     }
 
                     if (user.IsLocked == 1)
                     {
-                        mmm.status = "error";
-                        mmm.message = "您的帐号已经被系统禁用，请联系管理员。";
-                        return mmm;
+                        result.status = "error";
+                        result.message = "您的帐号已经被系统禁用，请联系管理员。";
+                        return result;
                     }
 
                     user.LoginDate = DateTime.Now;
@@ -159,17 +159,17 @@ namespace RegistrationSystem.REST
 
                 UserIdItem userItem = new UserIdItem() { userid = user.ID };
                 LoggerFactory.CreateLog().Error("Login： 用户登录id" + user.ID.ToString() + "openid:" + request.openid);
-                mmm.status = "ok";
-                mmm.data = userItem;
+                result.status = "ok";
+                result.data = userItem;
             }
             catch (Exception ex)
             {
                 LoggerFactory.CreateLog().Error("Login_Create", ex);
-                mmm = new ResponseResultData<UserIdItem>();
-                mmm.status = "error";
-                mmm.message = "登录失败,请稍后再试!";
+                result = new ResponseResultData<UserIdItem>();
+                result.status = "error";
+                result.message = "登录失败,请稍后再试!";
             }
-            return mmm;
+            return result;
         }
 
 
@@ -181,7 +181,7 @@ namespace RegistrationSystem.REST
         [WebInvoke(Method = "POST", UriTemplate = "Info")]
         public ResponseResultData<UserItem> UpdateInfo(Stream stream)
         {
-            ResponseResultData<UserItem> mmm = new ResponseResultData<UserItem>();
+            ResponseResultData<UserItem> result = new ResponseResultData<UserItem>();
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;
 
             try
@@ -194,15 +194,15 @@ namespace RegistrationSystem.REST
                 if (user == null)
                 {
                     LoggerFactory.CreateLog().Error("Login_Info： 用户id" + request.userid.ToString());
-                    mmm.status = "error";
-                    mmm.message = "无效userid";
-                    return mmm;
+                    result.status = "error";
+                    result.message = "无效userid";
+                    return result;
                 }
                 if (user.IsLocked == 1)
                 {
-                    mmm.status = "error";
-                    mmm.message = "您的帐号已经被系统禁用，请联系管理员。";
-                    return mmm;
+                    result.status = "error";
+                    result.message = "您的帐号已经被系统禁用，请联系管理员。";
+                    return result;
                 }
 
                 user.Logo = request.logo;
@@ -224,17 +224,17 @@ namespace RegistrationSystem.REST
                     phone = user.Phone,
                     sex = user.Sex == 0 ? "未知" : user.Sex == 1 ? "男" : "女",
                 };
-                mmm.status = "ok";
-                mmm.data = item;
+                result.status = "ok";
+                result.data = item;
             }
             catch (Exception ex)
             {
                 LoggerFactory.CreateLog().Error("Login_Info", ex);
-                mmm = new ResponseResultData<UserItem>();
-                mmm.status = "error";
-                mmm.message = "登录失败,请稍后再试!";
+                result = new ResponseResultData<UserItem>();
+                result.status = "error";
+                result.message = "登录失败,请稍后再试!";
             }
-            return mmm;
+            return result;
 
         }
         public static string AESDecrypt(string text, string AesKey, string AesIV)

@@ -249,7 +249,7 @@ namespace RegistrationSystem.REST
         /// <param name="stream"></param>
         /// <returns></returns>
         [WebInvoke(Method = "POST", UriTemplate = "isreg")]
-        public ResponseResultData<ResponseIntItem> Register(Stream stream)
+        public ResponseResultData<ResponseIntItem> IsRegistered(Stream stream)
         {
             ResponseResultData<ResponseIntItem> resdata = new ResponseResultData<ResponseIntItem>();
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;
