@@ -23,7 +23,7 @@ namespace RegistrationSystem.REST.Shop
         Commons.BLL.OrderBLL _orderBLL = new Commons.BLL.OrderBLL();
 
         [WebInvoke(Method = "POST", UriTemplate = "viplist")]
-        public ResponseResultList<MyOrderListItem> GetCollegeArea(Stream stream)
+        public ResponseResultList<MyOrderListItem> GetVipList(Stream stream)
         {
             ResponseResultList<MyOrderListItem> result = new ResponseResultList<MyOrderListItem>();
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;

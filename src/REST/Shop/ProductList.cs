@@ -22,7 +22,7 @@ namespace RegistrationSystem.REST.Shop
         Commons.BLL.ProductImgBLL _productImgBLL = new Commons.BLL.ProductImgBLL();
 
         [WebInvoke(Method = "POST", UriTemplate = "productlist")]
-        public ResponseResultList<ProductListItem> GetCollegeArea(Stream stream)
+        public ResponseResultList<ProductListItem> GetProductList(Stream stream)
         {
             ResponseResultList<ProductListItem> result = new ResponseResultList<ProductListItem>();
             WebOperationContext.Current.OutgoingResponse.Format = WebMessageFormat.Json;
