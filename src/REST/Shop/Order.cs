@@ -69,7 +69,6 @@ namespace RegistrationSystem.REST.Shop
                 model.OrderID = orderid;
                 model.UserID = user.ID;
                 model.UserName = user.LoginName;
-                string title = p.Title;
                 model.Money = p.Price;
                 model.Remarks = "";
                 model.Pay = pay;
