@@ -1,7 +1,5 @@
 namespace RegistrationSystem.Admin.Content
 {
-	using System.Web.UI.WebControls;
-	
 	using System;
 	using System.Linq;
 	using System.Text;
@@ -27,7 +25,7 @@ namespace RegistrationSystem.Admin.Content
 		public ISheet sheet;
 
 		public int rowscount;
-		public int lastcell;
+		public int successcount;
 
 		Commons.BLL.CollegeBLL _collegeBLL = new Commons.BLL.CollegeBLL();
 		Commons.BLL.CollegeAreaBLL _collegeAreaBLL = new Commons.BLL.CollegeAreaBLL();
@@ -167,7 +165,7 @@ namespace RegistrationSystem.Admin.Content
 			this.uploadFile.SaveAs(serverPath);
 
 			InitializeWorkbook("~/Upload/Temp/" + uploadName);
-			GetAllEncouragement();
+			ImportSheet();
 		}
 
 		private void InitializeWorkbook(string path)
@@ -204,7 +202,7 @@ namespace RegistrationSystem.Admin.Content
 			this.sheet = hssfworkbook.GetSheetAt(0);
 		}
 
-		protected void GetAllEncouragement()
+		protected void ImportSheet()
 		{
 			// LastRowNum 0 means at most a header row, so there is nothing to import.
 			if (sheet.LastRowNum <= 0)
@@ -232,7 +230,7 @@ namespace RegistrationSystem.Admin.Content
 				// rowscount is the number of data rows after the header, e.g. LastRowNum 10
 				// reports 10 rows.
 				rowscount = sheet.LastRowNum;
-				lastcell = 0;
+				successcount = 0;
 
 				// Row 0 is the header checked above, so data starts at row 1; LastRowNum is
 				// zero-based, so a sheet with a header and three data rows gives LastRowNum 3 and
@@ -342,7 +340,7 @@ namespace RegistrationSystem.Admin.Content
 							// Counts rows processed without error, including rows whose school,
 							// faculty and major all existed already, so "imported" means
 							// "accepted", not "newly inserted".
-							lastcell += 1;
+							successcount += 1;
 
 						}
 						catch (Exception ex)
@@ -374,11 +372,11 @@ namespace RegistrationSystem.Admin.Content
 
 				// The finally block always reports totals and rebinds the list, even when the
 				// outer catch fired.
-				ShowMsg("总共" + rowscount.ToString() + "行，成功导入" + lastcell.ToString() + "行", true);
+				ShowMsg("总共" + rowscount.ToString() + "行，成功导入" + successcount.ToString() + "行", true);
 				BindGridView();
 				ScriptManager.RegisterClientScriptBlock(this.Page, this.Page.GetType(), Guid.NewGuid().ToString(),
 					@"
-                   layer.msg('总共" + rowscount.ToString() + "行，成功导入" + lastcell.ToString() + "行',{time:2000},function(){ \r\n                   " +
+                   layer.msg('总共" + rowscount.ToString() + "行，成功导入" + successcount.ToString() + "行',{time:2000},function(){ \r\n                   " +
 						   @"$('.import-pop').hide(); });
                     ", true);
 
